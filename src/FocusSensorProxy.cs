@@ -242,12 +242,47 @@ namespace TALTALOR.PeripheralProxy
         {
             Log.WriteIfEnabled(LogCategory.Trace, Name, "GetBackgroundRemovingLevelBeforeAddition --->>>");
 
+            Response response = null;
+
+            Request request = e.Request;
+            byte machineNO = (byte)request.Parameters["MachineNo"].GetValue();
+            ICommandResult result = GetBackgroundRemovingLevelBeforeAddition(machineNO).WaitForCompletion();
+            if (result.Failed)
+            {
+                Log.WriteIfEnabled(LogCategory.Error, Name, "GetBackgroundRemovingLevelBeforeAddition Failed,error code:{0}---<<<", result.ErrorCode);
+                response = new Response(e.Request, ResponseCode.Nak, result.ErrorCode);
+                ServiceLocator<INotificationClientService, NotificationClientService>.Service.PostResponse(response);
+                return;
+            }
+            else
+            {
+                response = new Response(e.Request, ResponseCode.Ack, string.Empty);
+                ServiceLocator<INotificationClientService, NotificationClientService>.Service.PostResponse(response);
+            }
             Log.Write(LogCategory.Trace, Name, "GetBackgroundRemovingLevelBeforeAddition ---<<<");
         }
         private void SetBackgroundRemovingLevelBeforeAddition(object sender, RequestPostedEventArgs e)
         {
             Log.WriteIfEnabled(LogCategory.Trace, Name, "SetBackgroundRemovingLevelBeforeAddition --->>>");
 
+            Response response = null;
+
+            Request request = e.Request;
+            byte machineNO = (byte)request.Parameters["MachineNo"].GetValue();
+            int backgroundRemovingLevel = (int)request.Parameters["BackgroundRemovingLevel"].GetValue();
+            ICommandResult result = SetBackgroundRemovingLevelBeforeAddition(backgroundRemovingLevel, machineNO).WaitForCompletion();
+            if (result.Failed)
+            {
+                Log.WriteIfEnabled(LogCategory.Error, Name, "SetBackgroundRemovingLevelBeforeAddition Failed,error code:{0}---<<<", result.ErrorCode);
+                response = new Response(e.Request, ResponseCode.Nak, result.ErrorCode);
+                ServiceLocator<INotificationClientService, NotificationClientService>.Service.PostResponse(response);
+                return;
+            }
+            else
+            {
+                response = new Response(e.Request, ResponseCode.Ack, string.Empty);
+                ServiceLocator<INotificationClientService, NotificationClientService>.Service.PostResponse(response);
+            }
             Log.Write(LogCategory.Trace, Name, "SetBackgroundRemovingLevelBeforeAddition ---<<<");
         }
         private void GetEdgeThreshold(object sender, RequestPostedEventArgs e)
@@ -567,7 +602,7 @@ namespace TALTALOR.PeripheralProxy
 
             Request request = e.Request;
             byte machineNO = (byte)request.Parameters["MachineNo"].GetValue();
-            TALTALOR.Common.Equipment.OperateCommand device = (TALTALOR.Common.Equipment.OperateCommand)((Int32)request.Parameters["MachineNo"].GetValue());
+            TALTALOR.Common.Equipment.OperateCommand device = (TALTALOR.Common.Equipment.OperateCommand)((Int32)request.Parameters["OperateCommand"].GetValue());
             
             ICommandResult result = OperateCommand(device, machineNO).WaitForCompletion();
             if (result.Failed)
@@ -1491,7 +1526,7 @@ namespace TALTALOR.PeripheralProxy
                     , "DisconnectServer"
                     , DisconnectServer);
                 ServiceLocator<INotificationClientService, NotificationClientService>.Service.RegisterService(Name
-                    , "DisconnectServer"
+                    , "Initialize"
                     , "none"
                     , "Initialize"
                     , Initialize);
@@ -1501,9 +1536,9 @@ namespace TALTALOR.PeripheralProxy
                     , "MeasurementResult"
                     , MeasurementResult);
                 ServiceLocator<INotificationClientService, NotificationClientService>.Service.RegisterService(Name
-                    , "GetStatus"
+                    , "SetCommunicationStatus"
                     , "none"
-                    , "GetStatus"
+                    , "SetCommunicationStatus"
                     , SetCommunicationStatus);
                 ServiceLocator<INotificationClientService, NotificationClientService>.Service.RegisterService(Name
                     , "GetStatus"
