@@ -39,13 +39,16 @@ namespace FocusSensorProxy.Tests
             Data.EventTriggered += (e, variables) => Events.Enqueue(new KeyValuePair<string, Variable[]>(e.Name, variables));
         }
 
-        public static TALTALOR.PeripheralProxy.FocusSensorProxy Start(string classRealName = SimClass)
+        public static TALTALOR.PeripheralProxy.FocusSensorProxy Start(string classRealName = SimClass, bool startStage = true)
         {
             Global.MetroUnitUseNow = 0;
             BaseMessage message;
             while (MessageRespository.Instance.TryTake(out message, 0)) { }
             Stage = new WaferStage("WaferStage");
-            Stage.Start();
+            if (startStage)
+            {
+                Stage.Start();
+            }
             var proxy = new TALTALOR.PeripheralProxy.FocusSensorProxy(Name, Stage, classRealName, SimClass);
             proxy.Start();
             while (Events.TryDequeue(out _)) { }
