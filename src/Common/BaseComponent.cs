@@ -20,7 +20,7 @@ namespace TALTALOR.Common.BaseComponents
         protected BaseComponent(string name)
             : base(name)
         {
-            mOperateCompleted = new Event(name, "OperateCompleted", "operation completed.");
+            mOperateCompleted = new Event(name, "OperateCompleted");
         }
         #region 属性
         public DataVariable mIsConnected { get; private set; }

@@ -37,16 +37,14 @@ namespace Cimetrix.CimControlFramework.Data
 
     public class Event
     {
-        public Event(string source, string name, string description)
+        public Event(string source, string name)
         {
             Source = source;
             Name = name;
-            Description = description;
         }
 
         public string Source { get; private set; }
         public string Name { get; private set; }
-        public string Description { get; private set; }
     }
 
     public interface IDataClientService
