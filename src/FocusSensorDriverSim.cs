@@ -139,7 +139,11 @@ namespace TALTALOR.PeripheralProxy
         {
             lock (mLock)
             {
-                foreach (Channel channel in mChannels.Values.Where(c => mStoring && c.Sampling))
+                if (!mStoring)
+                {
+                    return;
+                }
+                foreach (Channel channel in mChannels.Values.Where(c => c.Sampling))
                 {
                     channel.Buffer.Add(channel.Offset);
                 }
