@@ -768,6 +768,7 @@ namespace TALTALOR.PeripheralProxy
             catch (Exception e)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformOperateCommand Failed,error code:{0}---<<<", e.Message);
+                SetModuleState(CustomModuleState.FAILED);
                 return CommandResults.Failed(e.Message);
             }
             
@@ -918,6 +919,7 @@ namespace TALTALOR.PeripheralProxy
             catch (Exception e)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformGetStatus Failed,error code:{0}---<<<", e.Message);
+                SetModuleState(CustomModuleState.FAILED);
                 return CommandResults.Failed(e.Message);
             }
             
@@ -953,6 +955,7 @@ namespace TALTALOR.PeripheralProxy
             catch (Exception e)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformSetStatus Failed,error code:{0}---<<<", e.Message);
+                SetModuleState(CustomModuleState.FAILED);
                 return CommandResults.Failed(e.Message);
             }
             
@@ -988,6 +991,7 @@ namespace TALTALOR.PeripheralProxy
             catch (Exception e)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformStartDataBuffer Failed,error code:{0}---<<<", e.Message);
+                SetModuleState(CustomModuleState.FAILED);
                 return CommandResults.Failed(e.Message);
             }
             
@@ -1020,6 +1024,7 @@ namespace TALTALOR.PeripheralProxy
             catch (Exception e)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformGetDataBuffer Failed,error code:{0}---<<<", e.Message);
+                SetModuleState(CustomModuleState.FAILED);
                 return CommandResults.Failed(e.Message);
             }
 
@@ -1052,6 +1057,7 @@ namespace TALTALOR.PeripheralProxy
             catch (Exception e)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformGetDataBuffer Failed,error code:{0}---<<<", e.Message);
+                SetModuleState(CustomModuleState.FAILED);
                 return CommandResults.Failed(e.Message);
             }
 
@@ -1087,6 +1093,12 @@ namespace TALTALOR.PeripheralProxy
                     Log.WriteIfEnabled(LogCategory.Error, Name, "PerformGetStressData Failed,error code:{0}---<<<", result.ErrorCode);
                     return result;
                 }
+                // A run that is still streaming is left to finish. A second thread would clear and
+                // fill mStressData beside it and number its points again from 1.
+                if (mStressThreadStarted)
+                {
+                    return CommandResults.Failed(Name + " is already getting stress data.");
+                }
                 using (LogEntryExit log = new LogEntryExit(Name, "PerformGetStressData"))
                 {
                     SetModuleState(CustomModuleState.Busy);
@@ -1114,7 +1126,7 @@ namespace TALTALOR.PeripheralProxy
         }
         private void GetStressDataThread()
         {
-            // The per-run counters start over here, so every call to GetStressData numbers its
+            // The per-run counters start over here, so each run GetStressData starts numbers its
             // points from 1 again.
             mFirstSecondProcess = true;
             int pointIndex = 0;
@@ -1250,6 +1262,7 @@ namespace TALTALOR.PeripheralProxy
             catch (Exception e)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "PerformStopDataBuffer Failed,error code:{0}---<<<", e.Message);
+                SetModuleState(CustomModuleState.FAILED);
                 return CommandResults.Failed(e.Message);
             }
 
