@@ -137,25 +137,25 @@ namespace TALTALOR.PeripheralProxy
                 {
                     // For any mode other than Real or Simulator the class name stays empty.
                     // Creation then fails and is caught below.
-                    string mClassConName = "";
+                    string className = "";
                     if (mFocusSimMode == SimModeEnum.Real)
                     {
-                        mClassConName = mClassRealName;
+                        className = mClassRealName;
                     }
                     else if (mFocusSimMode == SimModeEnum.Simulator)
                     {
-                        mClassConName = mClassSimName;
+                        className = mClassSimName;
                     }
                     // After a forced re-create, only a null driver causes another creation.
                     // Repeated calls therefore return the same instance.
                     if (mCreateNewDriverObject)
                     {
-                        mFocusSensorDriver = (FocusSensorDriverInterface)ObjCreator.CreateObject(mClassConName);
+                        mFocusSensorDriver = (FocusSensorDriverInterface)ObjCreator.CreateObject(className);
                         mCreateNewDriverObject = false;
                     }
                     else if (mFocusSensorDriver == null)
                     {
-                        mFocusSensorDriver = (FocusSensorDriverInterface)ObjCreator.CreateObject(mClassConName);
+                        mFocusSensorDriver = (FocusSensorDriverInterface)ObjCreator.CreateObject(className);
                     }
                 }
                 catch (Exception ex)
@@ -366,9 +366,9 @@ namespace TALTALOR.PeripheralProxy
 
             Request request = e.Request;
             byte machineNO = (byte)request.Parameters["MachineNo"].GetValue();
-            MeasuringObject device = (MeasuringObject)((Int32)request.Parameters["MeasuringObject"].GetValue());
+            MeasuringObject measuringObject = (MeasuringObject)((Int32)request.Parameters["MeasuringObject"].GetValue());
             
-            ICommandResult result = SetMeasuringObject(device, machineNO).WaitForCompletion();
+            ICommandResult result = SetMeasuringObject(measuringObject, machineNO).WaitForCompletion();
             if (result.Failed)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "SetMeasuringObject Failed,error code:{0}---<<<", result.ErrorCode);
@@ -573,13 +573,13 @@ namespace TALTALOR.PeripheralProxy
 
             Request request = e.Request;
             // The boolean request parameter maps true to On and false to Off.
-            TALTALOR.Common.Equipment.Status mstatus = Common.Equipment.Status.Off;
+            TALTALOR.Common.Equipment.Status communicationStatus = Common.Equipment.Status.Off;
             bool status = (bool)request.Parameters["status"].GetValue();
             if (status == true)
             {
-                mstatus = Common.Equipment.Status.On;
+                communicationStatus = Common.Equipment.Status.On;
             }
-            ICommandResult result = SetCommunicationStatus(mstatus).WaitForCompletion();
+            ICommandResult result = SetCommunicationStatus(communicationStatus).WaitForCompletion();
             if (result.Failed)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "SetCommunicationStatus Failed,error code:{0}---<<<", result.ErrorCode);
@@ -602,9 +602,9 @@ namespace TALTALOR.PeripheralProxy
 
             Request request = e.Request;
             byte machineNO = (byte)request.Parameters["MachineNo"].GetValue();
-            TALTALOR.Common.Equipment.OperateCommand device = (TALTALOR.Common.Equipment.OperateCommand)((Int32)request.Parameters["OperateCommand"].GetValue());
+            TALTALOR.Common.Equipment.OperateCommand command = (TALTALOR.Common.Equipment.OperateCommand)((Int32)request.Parameters["OperateCommand"].GetValue());
             
-            ICommandResult result = OperateCommand(device, machineNO).WaitForCompletion();
+            ICommandResult result = OperateCommand(command, machineNO).WaitForCompletion();
             if (result.Failed)
             {
                 Log.WriteIfEnabled(LogCategory.Error, Name, "OperateCommand Failed,error code:{0}---<<<", result.ErrorCode);
@@ -1208,8 +1208,8 @@ namespace TALTALOR.PeripheralProxy
                 // Last() throws on an empty list. In this branch the list is non-empty whenever
                 // pointCount is at least 1.
                 FSData.Add("FsResult", mStressData.Last().ToString());
-                SingleStressPointResultMessage jumpFocusMessage = new SingleStressPointResultMessage() { ProcessType = MessageType.DataCollection, StressResult = FSData };
-                MessageRespository.Instance.Add(jumpFocusMessage);
+                SingleStressPointResultMessage stressMessage = new SingleStressPointResultMessage() { ProcessType = MessageType.DataCollection, StressResult = FSData };
+                MessageRespository.Instance.Add(stressMessage);
                 SinglePointAlignmentCompleteMessage alignMessage = new SinglePointAlignmentCompleteMessage() { IsPatterned = false };
                 alignMessage.ProcessType = MessageType.PointAlignmentComplete;
                 alignMessage.PointSeq = (pointCount - 1).ToString();
@@ -1226,8 +1226,8 @@ namespace TALTALOR.PeripheralProxy
                     Dictionary<string, string> FSData = new Dictionary<string, string>();
                     FSData.Add("Sequence", pointCount.ToString());
                     FSData.Add("FsResult", mStressData.Last().ToString());
-                    SingleStressPointResultMessage jumpFocusMessage = new SingleStressPointResultMessage() { ProcessType = MessageType.DataCollection, StressResult = FSData };
-                    MessageRespository.Instance.Add(jumpFocusMessage);
+                    SingleStressPointResultMessage stressMessage = new SingleStressPointResultMessage() { ProcessType = MessageType.DataCollection, StressResult = FSData };
+                    MessageRespository.Instance.Add(stressMessage);
                     SinglePointAlignmentCompleteMessage alignMessage = new SinglePointAlignmentCompleteMessage() { IsPatterned = false };
                     alignMessage.ProcessType = MessageType.PointAlignmentComplete;
                     alignMessage.PointSeq = (pointCount - 1).ToString();
