@@ -1659,7 +1659,7 @@ namespace TALTALOR.PeripheralProxy
             mSmoothingLevel = new DataVariable(Name, "SmoothingLevel", DataType.Integer, "smoothing level.");
             mSmoothingLevel.Value = 0;
             // The variables are registered before base.CreateVariables runs. mSimulateMode is set
-            // to 0 only after the base call, which presumably creates it.
+            // to Real only after the base call, which creates it.
             ServiceLocator<IDataClientService, DataClientService>.Service.RegisterVariables(new Variable[]
             {
                 mMetroUnitAMeasureResult,
@@ -1675,7 +1675,7 @@ namespace TALTALOR.PeripheralProxy
                 mStressResultMultiPoint
             });
             base.CreateVariables();
-            ServiceLocator<IDataClientService, DataClientService>.Service.SetVariable(this.mSimulateMode, 0);
+            ServiceLocator<IDataClientService, DataClientService>.Service.SetVariable(this.mSimulateMode, (int)SimModeEnum.Real);
 
             Log.WriteIfEnabled(LogCategory.Trace, Name, "CreateVariables ---<<<");
         }
