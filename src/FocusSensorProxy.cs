@@ -1126,8 +1126,8 @@ namespace TALTALOR.PeripheralProxy
         }
         private void GetStressDataThread()
         {
-            // The per-run counters start over here, so each run GetStressData starts numbers its
-            // points from 1 again.
+            // The per-run counters start over here, so each run that GetStressData starts numbers
+            // its points from 1 again.
             mFirstSecondProcess = true;
             int pointIndex = 0;
             int lineCount = 0;
